@@ -69,6 +69,7 @@ public class GameManager : MonoBehaviour
 
     private void OnPause(InputAction.CallbackContext ctx)
     {
+        if (gameIsLost) return;
         AudioManager.Instance.UIClick();
         if (isPaused) ResumeGame();
         else PauseGame();
@@ -107,6 +108,7 @@ public class GameManager : MonoBehaviour
     public void GoMenu()
     {
         AudioManager.Instance.UIClick();
+        AudioManager.Instance.SetPausedOrGameOver(false);
         Time.timeScale = 1f;
         isPaused = false;
         controls.Gameplay.Enable();
@@ -120,6 +122,7 @@ public class GameManager : MonoBehaviour
     {
         AudioManager.Instance.StopAllSounds();
         AudioManager.Instance.UIClick();
+        AudioManager.Instance.SetPausedOrGameOver(false);
         Time.timeScale = 1f;
         isPaused = false;
         controls.Gameplay.Enable();
@@ -130,6 +133,7 @@ public class GameManager : MonoBehaviour
 
     public void GameOver()
     {
+        if (gameIsLost) return;
         if (AudioManager.Instance != null)
             AudioManager.Instance.SetPausedOrGameOver(true);
         AudioManager.Instance.PlayGameOverSound();
