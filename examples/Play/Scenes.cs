@@ -42,7 +42,7 @@ public static class Scenes
     public static void BuildGameplay()
     {
         BuildAudioManager();
-        Make("Floor", null, new Vector3(-39f, -0.5f, 28f)).AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 44f);
+        Make("Floor", null, new Vector3(-39f, -0.5f, 16f)).AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 72f);
 
         var obstacle = Make("Obstacle", null, new Vector3(-39f, 1f, 44f));
         obstacle.tag = "Obstacle";
@@ -129,7 +129,7 @@ public static class Scenes
         };
         foreach (float z in new[] { 33f, 38f })
         {
-            waypoints.waypoints.Add(Make("Waypoint", null, new Vector3(-39f, 1f, z)).AddComponent<Waypoint>());
+            waypoints.waypoints.Add(Make("Waypoint", null, new Vector3(-38f, 1f, z)).AddComponent<Waypoint>());
         }
 
         // pauza a prohra
@@ -182,7 +182,7 @@ public static class Scenes
         item.stackable = stackable;
 
         var powerUp = Make(id);
-        powerUp.AddComponent<BoxCollider>();
+        powerUp.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1.5f);
         var worldItem = powerUp.AddComponent<WorldItem>();
         worldItem.itemData = item;
         worldItem.isScore = score > 0;
