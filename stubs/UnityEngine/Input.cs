@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class InputActionMap
     {
@@ -14,13 +14,11 @@ namespace UnityEngine.InputSystem
         private static readonly Dictionary<string, Vector2> controls = new Dictionary<string, Vector2>();
         private readonly List<InputAction> actions = new List<InputAction>();
 
-        public string name { get; }
-
-        public InputActionMap(string name) { this.name = name; }
+        public InputActionMap(string name) { }
 
         public InputAction AddAction(string name, InputActionType type = InputActionType.Value, string binding = null)
         {
-            var action = new InputAction(name);
+            var action = new InputAction();
             if (binding != null) action.bindings.Add(binding);
             actions.Add(action);
             return action;
@@ -69,11 +67,8 @@ namespace UnityEngine.InputSystem
         internal readonly Dictionary<string, string> parts = new Dictionary<string, string>();
         internal Vector2 value;
 
-        public string name { get; }
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
-
-        public InputAction(string name) { this.name = name; }
 
         public CompositeSyntax AddCompositeBinding(string composite) => new CompositeSyntax { action = this };
 

@@ -85,10 +85,8 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     public static class Physics
@@ -118,7 +116,7 @@ namespace UnityEngine
                 if (enterAxis < 0 || enter > exit || (found && enter >= hitInfo.distance)) continue;
                 var normal = Vector3.zero;
                 normal[enterAxis] = direction[enterAxis] > 0f ? -1f : 1f;
-                hitInfo = new RaycastHit { point = origin + direction * enter - normal * radius, normal = normal, distance = enter, collider = box };
+                hitInfo = new RaycastHit { normal = normal, distance = enter };
                 found = true;
             }
             return found;
