@@ -78,6 +78,7 @@ namespace UnityEngine
 
             foreach (var behaviour in Behaviours().Where(b => !b.started))
             {
+                if (!Running(behaviour.gameObject)) continue;
                 behaviour.started = true;
                 Send(behaviour, "Start");
             }
@@ -198,7 +199,7 @@ namespace UnityEngine
         {
             go.destroyed = true;
             foreach (var component in go.components) component.destroyed = true;
-            coroutines.RemoveAll(c => c.owner.gameObject == go);
+            coroutines.RemoveAll(c => ReferenceEquals(c.owner.gameObject, go));
         }
 
         // The objects made since a mark go live together, once all their fields are set: Awake and OnEnable.
