@@ -212,7 +212,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
+        internal static float unscaledTime { get; set; }
     }
 
     public static class Debug
@@ -226,7 +226,7 @@ namespace UnityEngine
         public static void Quit() => StandIn.quit = true;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {

@@ -125,6 +125,7 @@ public class LapAndPickupTests : PlayTest
         Assert.Equal(2, Object.FindObjectsOfType<BuffSlot>().Length);
 
         status.ApplyBuffFromItem(Item(EffectType.None));
+        Assert.Equal(2, status.GetActiveBuffs().Count);
         Run("wait 8.1");
         Assert.False(status.hasShield);
         Assert.Equal(speedUp.itemID, status.GetActiveBuffs().Single().id);
