@@ -223,7 +223,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static void Quit() => StandIn.quit = true;
+        public static void Quit() => StandIn.Quit = true;
     }
 
     public enum CursorLockMode { None, Locked }

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static int holding, frame;
-        internal static bool quit;
         internal static Scene activeScene;
         private static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -25,7 +24,7 @@ namespace UnityEngine
         private static AsyncOperation loading;
 
         /// <summary>True once the game has called Application.Quit().</summary>
-        public static bool Quit => quit;
+        public static bool Quit { get; internal set; }
 
         /// <summary>True while a LoadSceneAsync is still under way.</summary>
         public static bool Loading => loading != null;
@@ -42,7 +41,7 @@ namespace UnityEngine
             scenes.AddRange(buildOrder);
             pendingScene = null;
             loading = null;
-            quit = false;
+            Quit = false;
             frame = 0;
             Random.source = new System.Random(1);
             Time.timeScale = 1f;
@@ -119,7 +118,7 @@ namespace UnityEngine
             if (!methods.TryGetValue((type, message), out var method))
                 methods[(type, message)] = method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (method == null) return;
-            Guard(() => method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : new[] { argument }));
+            Guard(() => method.Invoke(behaviour, argument == null ? null : new[] { argument }));
         }
 
         internal static void SendToAll(GameObject go, string message, object argument)
