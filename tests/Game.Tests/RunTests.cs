@@ -7,6 +7,7 @@ using Object = UnityEngine.Object;
 public class RunTests : PlayTest
 {
     private static Transform Horse => Rider.horseTransform;
+    private static float Tilt() => (Rider.cameraTiltRoot.cameraTiltRoot.localEulerAngles.x + 180f) % 360f - 180f;
 
     [Fact]
     public void WRunsTowardWalkSpeedAndTheMouseTurnsAndTiltsTheView()
@@ -36,6 +37,18 @@ public class RunTests : PlayTest
         Assert.NotEqual(0f, Rider.cameraTiltRoot.cameraTiltRoot.localEulerAngles.x);
         Run("press space", "wait 1");
         Assert.True(Rider.isGrounded);
+
+        // a landing tilts the view down from the held jump tilt, without a jump back to level first (at 240 frames a second)
+        Run("press space", "wait 0.2");
+        float tilt = Tilt(), largestStep = 0f;
+        for (float waited = 0f; waited < 1.5f; waited += 1f / 240f)
+        {
+            StandIn.Step(1f / 240f);
+            largestStep = Mathf.Max(largestStep, Mathf.Abs(Tilt() - tilt));
+            tilt = Tilt();
+        }
+        Assert.True(Rider.isGrounded);
+        Assert.InRange(largestStep, 1f, 15f);
 
         PlayerStatus.Instance.ApplyBuffFromItem(Item(EffectType.DoubleJumps));
         Run("press space", "wait 1.3", "press space", "wait 0.5", "press space", "wait 0.8");
@@ -70,7 +83,10 @@ public class RunTests : PlayTest
         Until(() => Rider.currentSpeed < 3.5f, 1f);
         Assert.InRange(Rider.currentSpeed, 2.95f, 3.1f);
         Assert.Equal(10, Score);
+        Assert.True(Horse.localPosition.x < 0.2f);
         Until(() => Mathf.Abs(Horse.localPosition.x + 0.25f) < 0.001f, 0.5f);
+        Run("wait 1");
+        Assert.Equal(-0.25f, Horse.localPosition.x, 2);
     }
 
     [Fact]

@@ -527,11 +527,10 @@ public class Player : MonoBehaviour
             yield return null;
         }
 
-        hobbyHorseModel.localPosition = targetPos;
-        hobbyHorseModel.localRotation = targetRot;
-
         if (!isGrounded)
         {
+            hobbyHorseModel.localPosition = targetPos;
+            hobbyHorseModel.localRotation = targetRot;
             switchCompleted = true;
             isOnRightHand = !isOnRightHand; // reálně přehodit ruku
         }
@@ -559,6 +558,7 @@ public class Player : MonoBehaviour
 
         Vector3 targetPos = onRightHand ? new Vector3(0.25f, startPos.y, startPos.z) : new Vector3(-0.25f, startPos.y, startPos.z);
         Quaternion targetRot = onRightHand ? Quaternion.Euler(startRot.eulerAngles.x, 80f, startRot.eulerAngles.z) : Quaternion.Euler(startRot.eulerAngles.x, 100f, startRot.eulerAngles.z);
+        horseDefaultLocalPos = targetPos;
 
         while (elapsed < duration)
         {

@@ -50,7 +50,7 @@ public class PlayerCameraTilt : MonoBehaviour
         while (elapsed < duration)
         {
             elapsed += Time.deltaTime * landTiltSpeed;
-            float angle = Mathf.Lerp(0f, downTilt, elapsed / duration);
+            float angle = Mathf.Lerp(jumpTiltAngle, downTilt, elapsed / duration);
             cameraTiltRoot.localRotation = Quaternion.Euler(angle, 0f, 0f);
             yield return null;
         }

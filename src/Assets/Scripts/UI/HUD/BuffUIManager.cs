@@ -23,6 +23,10 @@ public class BuffUIManager : MonoBehaviour
         // zajistíme, že PlayerStatus existuje (pokud Player existuje)
         if (PlayerStatus.Instance != null)
         {
+            // OnEnable už mohl odběr přidat — odebrat, ať nejsou handlery dvakrát
+            PlayerStatus.Instance.OnBuffAdded -= HandleBuffAdded;
+            PlayerStatus.Instance.OnBuffUpdated -= HandleBuffUpdated;
+            PlayerStatus.Instance.OnBuffRemoved -= HandleBuffRemoved;
             PlayerStatus.Instance.OnBuffAdded += HandleBuffAdded;
             PlayerStatus.Instance.OnBuffUpdated += HandleBuffUpdated;
             PlayerStatus.Instance.OnBuffRemoved += HandleBuffRemoved;
