@@ -377,7 +377,7 @@ public class Player : MonoBehaviour
 
     void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        if (hit.gameObject.CompareTag("Obstacle"))
+        if (hit.gameObject.CompareTag(obstacleTag))
         {
             float dot = Vector3.Dot(hit.normal, Vector3.up);
 
@@ -402,7 +402,7 @@ public class Player : MonoBehaviour
 
         isPerformingStunt = true;
 
-        float duration = 1f;
+        float duration = stuntDuration;
         float elapsed = 0f;
 
         float startRotation = horseTransform.localEulerAngles.y;

@@ -45,12 +45,11 @@ public class PlayerCameraTilt : MonoBehaviour
         // dolu při doskoku
         elapsed = 0f;
         duration = 0.1f;
-        float downTilt = landTiltAngle;
 
         while (elapsed < duration)
         {
             elapsed += Time.deltaTime * landTiltSpeed;
-            float angle = Mathf.Lerp(jumpTiltAngle, downTilt, elapsed / duration);
+            float angle = Mathf.Lerp(jumpTiltAngle, landTiltAngle, elapsed / duration);
             cameraTiltRoot.localRotation = Quaternion.Euler(angle, 0f, 0f);
             yield return null;
         }

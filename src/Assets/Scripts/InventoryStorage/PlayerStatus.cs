@@ -56,7 +56,7 @@ public class PlayerStatus : MonoBehaviour
 
     void Start()
     {
-        currentSpeed = 4f;
+        currentSpeed = baseSpeed;
         currentDoubleJumps = 0;
         hasShield = false;
 
